@@ -375,13 +375,18 @@ namespace GartaTix
         }
 
         /// <summary>
-        /// The value as T; a string goes through T's type converter.
+        /// The value as T: a string goes through T's type converter, any other value through its
+        /// own; null gives T's default.
         /// </summary>
         private static T Convert<T>(object value)
         {
+            if (value == null)
+                return default(T);
+            if (value is T result)
+                return result;
             if (value is string text)
                 return (T) TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text);
-            return value is T result ? result : default(T);
+            return (T) TypeDescriptor.GetConverter(value).ConvertTo(null, CultureInfo.InvariantCulture, value, typeof(T));
         }
 
         #endregion
