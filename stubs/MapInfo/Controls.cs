@@ -90,10 +90,14 @@ namespace MapInfo.Controls
         {
         }
 
-        public DockingParams(FrameworkElement control, bool asHidden)
+        /// <summary>
+        /// The parameters of the control as it stands; the flag is the host's own and plays no part
+        /// in the stand-in.
+        /// </summary>
+        public DockingParams(FrameworkElement control, bool isDocument)
         {
             Name = control.Name;
-            State = asHidden ? "Hidden" : DockingManager.GetState(control);
+            State = DockingManager.GetState(control);
             TopMost = DockingManager.GetTopMost(control);
         }
 

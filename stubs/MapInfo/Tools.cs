@@ -43,11 +43,12 @@ namespace MapInfo.Tools
     public static class StBackgroundTsk
     {
         /// <summary>
-        /// Where notifications appear: the top left or the bottom right of the work area.
+        /// Where notifications appear: the bottom right of the work area. The flag is the host's
+        /// own and plays no part in the stand-in.
         /// </summary>
-        public static Point GetScreenCoordinate(bool topLeft)
+        public static Point GetScreenCoordinate(bool forOwner)
         {
-            return topLeft ? SystemParameters.WorkArea.TopLeft : SystemParameters.WorkArea.BottomRight;
+            return SystemParameters.WorkArea.BottomRight;
         }
     }
 }
