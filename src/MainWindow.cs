@@ -270,7 +270,7 @@ namespace GartaTix
                     RibbonCommandManager.Register(cmd, new RibbonCommandProvider(cmd.Category, cmd.Text, cmd.SmallIcon,
                         cmd.ToolTip));
             }
-            catch
+            catch (Exception e) when (!(e is IOException))
             {
             }
         }
@@ -541,10 +541,9 @@ namespace GartaTix
                                 var nameNode = nd["Name"];
                                 var stateNode = nd["State"];
                                 var isHidden = stateNode != null && stateNode.InnerText == "Hidden";
-                                // A DockingParams entry without a TopMost element throws here,
-                                // which sends the whole load to the catch block and deletes the
-                                // state file.
-                                var isTopMost = nd["TopMost"].InnerText.ToLower() == "true";
+                                // A DockingParams entry without a TopMost element, as older
+                                // layouts have, is not top most.
+                                var isTopMost = nd["TopMost"]?.InnerText.ToLower() == "true";
                                 // Entries whose tool window cannot be created are removed from the
                                 // document, so LoadDockState only sees windows that exist.
                                 if (nameNode == null || !WorkspaceHandler.CreateToolWindow(nameNode.InnerText, isHidden, isTopMost))
