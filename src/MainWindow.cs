@@ -110,7 +110,7 @@ namespace GartaTix
             // activated.
             Activate();
 
-            SetWindowTileStyle("BackstageTitleBackground", "BackstageTitleForeground");
+            SetWindowTitleStyle("BackstageTitleBackground", "BackstageTitleForeground");
 
             // Set last, so the flag reads true only once the window state above has been switched.
             _isBackStageOpen = true;
@@ -140,7 +140,7 @@ namespace GartaTix
         /// </summary>
         private void MainRibbon_BackStageClosed(object sender, EventArgs e)
         {
-            SetWindowTileStyle("RibbonWindowTitleBackground", "RibbonWindowTitleForeground");
+            SetWindowTitleStyle("RibbonWindowTitleBackground", "RibbonWindowTitleForeground");
         }
 
         private void InitializeNotificationWindow()
@@ -870,7 +870,7 @@ namespace GartaTix
 
             using (Dispatcher.DisableProcessing())
             {
-                var propertyName = GetDockPropertName(property);
+                var propertyName = GetDockPropertyName(property);
 
                 if (propertyName != null)
                 {
@@ -893,7 +893,7 @@ namespace GartaTix
                         // Make the window "float" if we are going to maximize or minimize the window
                         if (state != System.Windows.WindowState.Normal)
                             MapInfoDockingManager.SetDockingManagerPropertyInternal(pWIn,
-                                GetDockPropertName(WindowProps.FloatWindowMode), "Float");
+                                GetDockPropertyName(WindowProps.FloatWindowMode), "Float");
 
                         // The float window state is also passed on to the docking manager below,
                         // after the window state itself is set.
@@ -927,7 +927,7 @@ namespace GartaTix
                 return result;
             }
 
-            var propertyName = GetDockPropertName(property);
+            var propertyName = GetDockPropertyName(property);
 
             if (propertyName != null)
             {

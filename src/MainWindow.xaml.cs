@@ -204,7 +204,7 @@ namespace GartaTix
         /// <summary>
         /// The title strip takes the background and text brushes found under the keys.
         /// </summary>
-        private void SetWindowTileStyle(string backgroundKey, string foregroundKey)
+        private void SetWindowTitleStyle(string backgroundKey, string foregroundKey)
         {
             TitleBarPanel.Background = (Brush) FindResource(backgroundKey);
             TextElement.SetForeground(TitleBarPanel, (Brush) FindResource(foregroundKey));
@@ -339,7 +339,7 @@ namespace GartaTix
         /// The docking property name of a window property; null for one the docking manager doesn't
         /// hold.
         /// </summary>
-        private static string GetDockPropertName(WindowProps property)
+        private static string GetDockPropertyName(WindowProps property)
         {
             switch (property)
             {
