@@ -531,10 +531,10 @@ namespace GartaTix
                 {
                     var xmldoc = new XmlDocument();
                     xmldoc.Load(file); // This is generally a bug prone step due to layout versioning, i.e. this always needs looking at when layouts change
-                    var nsDetailsSelector = xmldoc.SelectNodes("/ArrayOfDockingParams/DockingParams");
-                    if (nsDetailsSelector != null)
+                    var dockingParamsNodes = xmldoc.SelectNodes("/ArrayOfDockingParams/DockingParams");
+                    if (dockingParamsNodes != null)
                     {
-                        foreach (XmlNode nd in nsDetailsSelector)
+                        foreach (XmlNode nd in dockingParamsNodes)
                         {
                             if (nd != null)
                             {
@@ -856,14 +856,14 @@ namespace GartaTix
                 return;
             }
 
-            var pWIn = win as WindowInfo;
+            var windowInfo = win as WindowInfo;
 
-            if (pWIn == null || value == null)
+            if (windowInfo == null || value == null)
             {
                 return;
             }
 
-            if (pWIn.UserControl == null)
+            if (windowInfo.UserControl == null)
             {
                 return;
             }
@@ -892,12 +892,12 @@ namespace GartaTix
 
                         // Make the window "float" if we are going to maximize or minimize the window
                         if (state != System.Windows.WindowState.Normal)
-                            MapInfoDockingManager.SetDockingManagerPropertyInternal(pWIn,
+                            MapInfoDockingManager.SetDockingManagerPropertyInternal(windowInfo,
                                 GetDockPropertyName(WindowProps.FloatWindowMode), "Float");
 
                         // The float window state is also passed on to the docking manager below,
                         // after the window state itself is set.
-                        var floatWin = pWIn.UserControl.FindParent<NativeFloatWindow>();
+                        var floatWin = windowInfo.UserControl.FindParent<NativeFloatWindow>();
                         if (floatWin == null)
                             return;
 
@@ -908,10 +908,10 @@ namespace GartaTix
                     {
                         // Deal correctly with position of floating windows: window positions are relative to the MapInfo window - which can be moved very easily...but
                         // the docking manager positions the window in screen co-ords - so we need to adjust for that.
-                        value = SetFloatingWindowOuterRect(pWIn, value);
+                        value = SetFloatingWindowOuterRect(windowInfo, value);
                     }
 
-                    MapInfoDockingManager.SetDockingManagerPropertyInternal(pWIn, propertyName, value);
+                    MapInfoDockingManager.SetDockingManagerPropertyInternal(windowInfo, propertyName, value);
                 }
             }
         }
@@ -920,9 +920,9 @@ namespace GartaTix
         {
             TReturnType result = default(TReturnType);
 
-            var wIn = win as WindowInfo;
+            var windowInfo = win as WindowInfo;
 
-            if (wIn == null)
+            if (windowInfo == null)
             {
                 return result;
             }
@@ -932,22 +932,22 @@ namespace GartaTix
             if (propertyName != null)
             {
                 if (propertyName.Equals("WindowContentWidth", StringComparison.OrdinalIgnoreCase) &&
-                    wIn.UserControl != null)
+                    windowInfo.UserControl != null)
                 {
-                    return Convert<TReturnType>(wIn.UserControl.ActualWidth);
+                    return Convert<TReturnType>(windowInfo.UserControl.ActualWidth);
                 }
 
                 if (propertyName.Equals("WindowContentHeight", StringComparison.OrdinalIgnoreCase) &&
-                    wIn.UserControl != null)
+                    windowInfo.UserControl != null)
                 {
                     // For document containers the content height is reported, which can differ
                     // from the container's actual height.
-                    if (wIn.UserControl is DocumentWindowContainer docWin)
+                    if (windowInfo.UserControl is DocumentWindowContainer docWin)
                     {
                         return Convert<TReturnType>(docWin.ContentHeight);
                     }
 
-                    return Convert<TReturnType>(wIn.UserControl.ActualHeight);
+                    return Convert<TReturnType>(windowInfo.UserControl.ActualHeight);
                 }
 
                 result = Convert<TReturnType>(MapInfoDockingManager.GetDockingManagerPropertyInternal(win, propertyName));
@@ -957,7 +957,7 @@ namespace GartaTix
                     // The floating rectangle is turned back from the docking manager's screen
                     // coordinates into coordinates relative to the main window, mirroring
                     // SetWindowProperty.
-                    result = Convert<TReturnType>(GetFloatingWindowInnerRect(wIn, Convert<Rect>(result)));
+                    result = Convert<TReturnType>(GetFloatingWindowInnerRect(windowInfo, Convert<Rect>(result)));
                 }
             }
 
