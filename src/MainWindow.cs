@@ -65,7 +65,7 @@ namespace GartaTix
             }
             // The add-ins tab can be the selected item while hidden; opening on it would show an
             // empty page, so selection falls back to the first backstage item.
-            var backStageTabItem = (((Ribbon) sender).BackStage).SelectedItem as FrameworkElement;
+            var backStageTabItem = ((Ribbon) sender).BackStage.SelectedItem as FrameworkElement;
             if (backStageTabItem != null && backStageTabItem.Name == "BackStageTabItemAddins" && !backStageTabItem.IsVisible) //Bug 58289- Trying navigate to Tab item AddIns with hidden state. BackStageTabItemAddins name set in MainRibbon.xaml
                                                                                                //To resolve this issue, moving focus to backstage tab item once bact stage opens.
             {
@@ -99,10 +99,10 @@ namespace GartaTix
             ToggleWindowTopmostBehavior(false);
             foreach (var window in System.Windows.Application.Current.Windows)
             {
-                if (window is NativeFloatWindow)
+                if (window is NativeFloatWindow floatWindow)
                 {
-                    (window as NativeFloatWindow).Owner = null;
-                    (window as NativeFloatWindow).Activate();
+                    floatWindow.Owner = null;
+                    floatWindow.Activate();
                 }
             }
 
@@ -126,10 +126,10 @@ namespace GartaTix
             ToggleWindowTopmostBehavior(true);
             foreach (var window in System.Windows.Application.Current.Windows)
             {
-                if (window is NativeFloatWindow)
+                if (window is NativeFloatWindow floatWindow)
                 {
-                    (window as NativeFloatWindow).Owner = this;
-                    (window as NativeFloatWindow).Activate();
+                    floatWindow.Owner = this;
+                    floatWindow.Activate();
                 }
             }
         }
@@ -401,9 +401,7 @@ namespace GartaTix
                             try
                             {
                                 // Create a DockingParams object for this userControl
-                                var dockingParams = new DockingParams(window.UserControl, false);
-
-                                dockingParamsList.Add(dockingParams);
+                                dockingParamsList.Add(new DockingParams(window.UserControl, false));
                             }
                             catch (Exception ex)
                             {
