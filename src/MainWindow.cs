@@ -360,7 +360,7 @@ namespace GartaTix
                     File.Delete(DockStateFile);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
         }
@@ -372,7 +372,7 @@ namespace GartaTix
                 if (File.Exists(RibbonStateFile))
                     File.Delete(RibbonStateFile);
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
         }
